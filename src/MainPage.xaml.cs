@@ -2,9 +2,7 @@ using KMusic.Models;
 using KMusic.ViewModels;
 using kaki104.MetroCL;
 using KMusic.Views;
-using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;
-using Windows.Foundation.Collections;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
@@ -17,6 +15,12 @@ namespace KMusic
 {
     public sealed partial class MainPage : KMusic.Common.LayoutAwarePage
     {
+        public MainPage()
+        {
+            this.InitializeComponent();
+            DataContext = new MainPageViewModel();
+        }
+
         public MainPageViewModel ViewModel { get{ return DataContext as MainPageViewModel; } }
 
         private void MainPage_Loaded(object sender, RoutedEventArgs e)
@@ -31,9 +35,8 @@ namespace KMusic
 
             Remove.Click += (ss, ee) =>
             {
-                // Deletion always reads the grid view, even when the snapped list view is the one
-                // showing.
-                ViewModel.DeletePlaylist(gvPlayList);
+                // Deletion reads the list that is showing: the snapped list view, else the grid view.
+                ViewModel.DeletePlaylist(itemListScrollViewer.Visibility == Visibility.Visible ? itemListView : gvPlayList);
             };
 
             // Runs after the handlers are attached, so items loaded here already respond to

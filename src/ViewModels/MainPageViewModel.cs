@@ -27,7 +27,7 @@ namespace KMusic.ViewModels
         private CoreWindow _cw;
         private static string[] audioExtensions = new string[] { ".wma", ".mp3", ".mp2", ".aac", ".adt", ".adts", ".m3u", ".zpl", ".m4a" };
         private static string[] playlistExtensions = new string[] { ".wpl" };
-        private Windows.UI.Xaml.Controls.MediaPlayer _ME;
+        private Windows.UI.Xaml.Controls.MediaElement _ME;
         private int currentSongIndex;
         private bool wasPlaying;
         private string currentPlaylistFolderName;
@@ -43,7 +43,7 @@ namespace KMusic.ViewModels
                     new PropertyChangedEventArgs(PropertyName));
         }
 
-        public Windows.UI.Xaml.Controls.MediaPlayer ME
+        public Windows.UI.Xaml.Controls.MediaElement ME
         {
             get { return _ME; }
             set
@@ -123,12 +123,12 @@ namespace KMusic.ViewModels
             {
                 CurrentPlaylistFileName = fileName;
                 currentPlaylistFolderName = folderName;
-                currentSongIndex = Convert.ToInt32(songIndex);
                 StorageFile sf = await StorageFile.GetFileFromPathAsync(currentPlaylistFolderName + "\\" + CurrentPlaylistFileName + ".wpl");
                 if (sf != null)
                 {
                     Playlist pl = await Playlist.LoadAsync(sf);
                     await createPlaylist(pl);
+                    currentSongIndex = Convert.ToInt32(songIndex);
                     await setCurrentPlayingAsync(currentSongIndex);
                 }
             }
@@ -505,7 +505,7 @@ namespace KMusic.ViewModels
                 return openPlaylist;
             }
         }
-        public async void DeletePlaylist(Windows.UI.Xaml.Controls.GridView gv)
+        public async void DeletePlaylist(Windows.UI.Xaml.Controls.ListViewBase gv)
         {
             if (gv.SelectedItems.Count != 0)
             {
