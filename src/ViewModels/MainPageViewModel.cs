@@ -123,7 +123,14 @@ namespace KMusic.ViewModels
             {
                 CurrentPlaylistFileName = fileName;
                 currentPlaylistFolderName = folderName;
-                StorageFile sf = await StorageFile.GetFileFromPathAsync(currentPlaylistFolderName + "\\" + CurrentPlaylistFileName + ".wpl");
+                StorageFile sf = null;
+                try
+                {
+                    sf = await StorageFile.GetFileFromPathAsync(currentPlaylistFolderName + "\\" + CurrentPlaylistFileName + ".wpl");
+                }
+                catch (System.IO.FileNotFoundException)
+                {
+                }
                 if (sf != null)
                 {
                     Playlist pl = await Playlist.LoadAsync(sf);
@@ -238,12 +245,14 @@ namespace KMusic.ViewModels
         {
             if (SongCurrent != null) SongCurrent.IsPlaying = false;
             ME.Pause();
+            wasPlaying = false;
         }
 
         public void PlayPressed(object sender, object e)
         {
             if (SongCurrent != null) SongCurrent.IsPlaying = true;
             ME.Play();
+            wasPlaying = true;
         }
         #endregion
 
@@ -528,8 +537,10 @@ namespace KMusic.ViewModels
                     List<SongModel> list = gv.SelectedItems.Cast<SongModel>().ToList();
                     foreach (SongModel item in list)
                     {
+                        if (SongCollection.IndexOf(item) < currentSongIndex) currentSongIndex--;
                         SongCollection.Remove(item);
                     }
+                    if (currentSongIndex == SongCollection.Count) currentSongIndex--;
                 }
             }
         }

@@ -82,7 +82,6 @@ namespace Windows.Storage
     {
         internal StorageFolder(string fullPath) { FullPath = fullPath; }
         internal string FullPath { get; }
-        public string Path { get { return FullPath.Replace('/', '\\'); } }
 
         public static Task<StorageFolder> GetFolderFromPathAsync(string path)
         {
@@ -137,10 +136,11 @@ namespace Windows.Storage.FileProperties
 {
     public enum ThumbnailMode { MusicView = 2 }
 
-    public sealed class StorageItemThumbnail : IRandomAccessStream
+    public sealed class StorageItemThumbnail : IRandomAccessStream, IDisposable
     {
         internal StorageItemThumbnail(byte[] data) { Data = data; }
         internal byte[] Data { get; }
+        public void Dispose() { }
     }
 
     public sealed class MusicProperties

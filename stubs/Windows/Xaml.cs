@@ -16,12 +16,7 @@ using Windows.UI.Xaml.Media.Animation;
 
 namespace Windows.Foundation
 {
-    public struct Rect
-    {
-        public Rect(double x, double y, double width, double height) { Width = width; Height = height; }
-        public double Width { get; set; }
-        public double Height { get; set; }
-    }
+    public struct Rect { }
 }
 
 namespace Windows.ApplicationModel
@@ -202,7 +197,6 @@ namespace Windows.UI.Xaml
         internal bool IsActivated;
         public static Window Current { get; internal set; }
         public UIElement Content { get; set; }
-        public Rect Bounds { get; private set; }
         public CoreWindow CoreWindow { get; } = new CoreWindow();
         public event WindowSizeChangedEventHandler SizeChanged;
 
@@ -214,7 +208,6 @@ namespace Windows.UI.Xaml
 
         internal void Resize(double width, double height)
         {
-            Bounds = new Rect(0, 0, width, height);
             ApplicationView.Value = width <= 320 ? ApplicationViewState.Snapped
                 : width < height ? ApplicationViewState.FullScreenPortrait
                 : width < 1366 ? ApplicationViewState.Filled : ApplicationViewState.FullScreenLandscape;
@@ -252,14 +245,12 @@ namespace Windows.UI.Xaml
         private readonly List<Action> undo = new List<Action>();
         public string Name { get; set; }
         public IList<VisualState> States { get; } = new List<VisualState>();
-        public VisualState CurrentState { get; private set; }
 
         /// <summary>Undoes what the state before set, then applies the new state's storyboard.</summary>
         internal void GoTo(VisualState state, FrameworkElement scope)
         {
             undo.ForEach(action => action());
             undo.Clear();
-            CurrentState = state;
             state.Storyboard?.Apply(scope, undo);
         }
     }

@@ -86,6 +86,15 @@ namespace KMusic.Tests
         }
 
         [Fact]
+        public void RemovingSongsKeepsTheNextTrackInTheList()
+        {
+            var screens = Run("click Add", List(3), "item gvPlayList 1", "select gvPlayList 0", "click Remove", "Yes", "key next",
+                "key pause", "select gvPlayList 1", "click Remove", "Yes", "key next");
+            Assert.Contains("MediaControl: C", screens[6]);
+            Assert.Equal("B", MediaControl.TrackName);
+        }
+
+        [Fact]
         public void NewRefusesWhilePlaying_EmptiesOnceStopped()
         {
             var screens = Run("click Add", List(1), "click New", "key stop", "click New");
@@ -126,6 +135,8 @@ namespace KMusic.Tests
             Run("click Add", List(3), "click SaveAs", Path.Combine(Folder, "mine"), "item gvPlayList 2");
             Assert.Contains("mePlayer: Playing " + Songs[2], Run()[0]);
             Assert.Equal(new[] { "A", "B", "C" }, Titles());
+            File.Delete(Path.Combine(Folder, "mine.wpl"));
+            Assert.Contains("gvPlayList: 0 items", Run()[0]);
         }
 
         [Fact]
