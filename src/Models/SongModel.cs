@@ -69,7 +69,7 @@ namespace KMusic.Models
         private uint rating;
         public uint Rating
         {
-            get { return (uint)rating; }
+            get { return rating; }
             set { rating = value; FirePropertyChange("Rating"); }
         }
 
@@ -101,7 +101,7 @@ namespace KMusic.Models
         public bool IsPlaying
         {
             get { return isPlaying; }
-            set { isPlaying = (bool)value; FirePropertyChange("IsPlaying"); }
+            set { isPlaying = value; FirePropertyChange("IsPlaying"); }
         }
 
         public async Task getMusicPropertiesAsync()
