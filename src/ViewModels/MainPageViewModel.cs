@@ -367,8 +367,7 @@ namespace KMusic.ViewModels
             SongModel song = e.ClickedItem as SongModel;
             if (song != null)
             {
-                int i = SongCollection.IndexOf(song);
-                currentSongIndex = i;
+                currentSongIndex = SongCollection.IndexOf(song);
                 await setCurrentPlayingAsync(currentSongIndex);
             }
         }
@@ -468,8 +467,7 @@ namespace KMusic.ViewModels
                             StorageFolder.GetFolderFromPathAsync(currentPlaylistFolderName);
 
                         
-                        IStorageFile nFile =
-                            await playlist.SaveAsAsync(sf, CurrentPlaylistFileName, NameCollisionOption.ReplaceExisting, PlaylistFormat.WindowsMedia);
+                        await playlist.SaveAsAsync(sf, CurrentPlaylistFileName, NameCollisionOption.ReplaceExisting, PlaylistFormat.WindowsMedia);
                         
 
                         await SuspensionManager.SaveSetting(typeof(string), "CurrentPlaylistFileName", CurrentPlaylistFileName);

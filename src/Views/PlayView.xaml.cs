@@ -37,7 +37,6 @@ namespace KMusic.Views
                 // Hands this page's player to the shared view model, which then drives playback
                 // through it.
                 value.ME = mePlayer;
-                var imgRepeat = this.imgRepeat;
                 // Each assignment adds another handler, so setting the view model twice makes one
                 // tap run RepeatTapped twice.
                 imgRepeat.Tapped += value.RepeatTapped;
