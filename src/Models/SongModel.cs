@@ -117,9 +117,9 @@ namespace KMusic.Models
             
             // Asks for a music-view thumbnail sized for 250 pixels; the image is assigned only
             // after SetSource, so bindings never see a half-built bitmap.
-            using var baThumbnail = await File.GetThumbnailAsync( Windows.Storage.FileProperties.ThumbnailMode.MusicView, 250 );
+            using var thumbnail = await File.GetThumbnailAsync( Windows.Storage.FileProperties.ThumbnailMode.MusicView, 250 );
             var img = new BitmapImage();
-            if (baThumbnail != null) img.SetSource( baThumbnail );
+            if (thumbnail != null) img.SetSource( thumbnail );
             AlbumImage = img;
         }
     }
