@@ -9,7 +9,7 @@ using Xunit;
 
 namespace KMusic.Tests
 {
-    public class JobsTests : AppRun
+    public class AppTests : AppRun
     {
         private static string[] Titles()
         {
